@@ -48,6 +48,9 @@ public class SmoothFollow : MonoBehaviour {
 	void Update () {
 		Vector3 fixedToWorldPos = Vector3.zero;
 		
+		// Following starts once the target reaches midCollider's height, the screen centre.
+		camFollow = camFollow || target.position.y >= midCollider.position.y;
+		
 		// While following, the camera snaps to the target's y with no offset, and midCollider
 		// tracks the screen centre.
 		if(camFollow){		
