@@ -300,7 +300,7 @@ namespace UnityEngine {
 	}
 
 	public enum KeyCode { Escape, X, F }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Ended }
 
 	public struct Touch {
 		public int fingerId;
@@ -433,7 +433,6 @@ namespace UnityEngine {
 		public void SetFloat(int id, float value) { values[id] = value; }
 		public void SetTrigger(int id) { values[id] = true; }
 		public bool GetBool(int id) { return values.TryGetValue(id, out object v) && (bool)v; }
-		public float GetFloat(int id) { return values.TryGetValue(id, out object v) ? (float)v : 0; }
 	}
 
 	public class LocalUser {
