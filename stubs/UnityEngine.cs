@@ -389,12 +389,13 @@ namespace UnityEngine {
 				.FirstOrDefault(c => c.enabled && c.Overlaps(point, radius));
 		}
 
+		static Tuple<int, int> Pair(int layer1, int layer2) { return Tuple.Create(Math.Min(layer1, layer2), Math.Max(layer1, layer2)); }
+
 		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) {
-			var pair = Tuple.Create(Math.Min(layer1, layer2), Math.Max(layer1, layer2));
-			if (ignore) ignored.Add(pair); else ignored.Remove(pair);
+			if (ignore) ignored.Add(Pair(layer1, layer2)); else ignored.Remove(Pair(layer1, layer2));
 		}
 
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ignored.Contains(Tuple.Create(Math.Min(layer1, layer2), Math.Max(layer1, layer2))); }
+		public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ignored.Contains(Pair(layer1, layer2)); }
 	}
 
 	/// <summary>Its position is its transform's.</summary>

@@ -26,6 +26,9 @@ public class LevelTests {
 
 	static bool Play(params string[] lines) { return lines.All(Host.Run); }
 
+	/// <summary>Hits a platform, hangs, falls onto the base ground and waits for the result screen.</summary>
+	static void DieAndShowTheResult() { Play("hit", "wait 35", "at 0 -2.3", "wait 50"); }
+
 	static PlayerInfo Saved() {
 		DatabaseManager.Instance.loadDataBase();
 		return DatabaseManager.Instance.gameData.playerInfo;
@@ -227,7 +230,7 @@ public class LevelTests {
 	[Fact]
 	public void NoNewBestIsNeitherSavedNorReported() {
 		Start(p => p.bestDistance = 9);
-		Play("hit", "wait 35", "at 0 -2.3", "wait 50");
+		DieAndShowTheResult();
 		Assert.Equal("9", Game.bestDistance.text);
 		Assert.Empty(Social.boards);
 	}
@@ -259,13 +262,13 @@ public class LevelTests {
 	[Fact]
 	public void LeavingRestoresCollisionsAndLoadsTheScene() {
 		Start();
-		Play("hit", "wait 35", "at 0 -2.3", "wait 50");
+		DieAndShowTheResult();
 		PlayerController dead = Player;
 		Assert.True(Play("restart"));
 		Assert.True(dead.bodyCollider.enabled);
 		Assert.False(Physics2D.GetIgnoreLayerCollision(8, 10));
 		Assert.NotEqual(dead, Player);
-		Play("hit", "wait 35", "at 0 -2.3", "wait 50");
+		DieAndShowTheResult();
 		Assert.False(Play("resulthome"));
 		Assert.Equal("MainMenuScene", Application.loadedLevelName);
 		Start();
@@ -278,7 +281,7 @@ public class LevelTests {
 	[Fact]
 	public void LeaderboardReportsTheBestNeverNegative() {
 		Start();
-		Play("hit", "wait 35", "at 0 -2.3", "wait 50");
+		DieAndShowTheResult();
 		DatabaseManager.Instance.gameData.playerInfo.bestDistance = -5;
 		Social.boards.Clear();
 		Play("leaderboard");
