@@ -37,7 +37,10 @@ public class PlatformControl : MonoBehaviour {
 	
 	public void coinTaken(){
 		gameController.coinTaken(coin);
-		gameController.setCoinsTaken(1);
+		// Only a coin that was taken, and so hidden, counts: a dead player's touch leaves it shown.
+		if(!coin.activeSelf){
+			gameController.setCoinsTaken(1);
+		}
 	}
 	
 }

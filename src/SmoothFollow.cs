@@ -35,14 +35,14 @@ public class SmoothFollow : MonoBehaviour {
 	/// </summary>
 	IEnumerator positionCamera() {
 		
-		Vector3 destinationPos = Vector3.zero;
+		Vector3 destinationPos = new Vector3(tr.position.x, target.position.y, tr.position.z) + offset;
 		
 		while (!Mathf.Approximately(tr.position.y , destinationPos.y)) 
 		{	
 			destinationPos = new Vector3(tr.position.x, target.position.y, tr.position.z) + offset ;		
 			tr.position = Vector3.Lerp(tr.position, destinationPos, Time.deltaTime * dampTime);	
+			yield return null;
 		}
-		yield return null;
 	}
 
 	void Update () {

@@ -190,6 +190,8 @@ namespace UnityEngine {
 			Time.deltaTime = 0.02f * Time.timeScale;
 			clock += Time.deltaTime;
 			Time.time = (float)clock;
+			// A coroutine started in this frame takes its next step in the next one.
+			var running = coroutines.ToArray();
 			foreach (MonoBehaviour b in Active()) Awaken(b);
 			foreach (MonoBehaviour b in Active().Where(b => !b.started)) {
 				b.started = true;
@@ -203,7 +205,7 @@ namespace UnityEngine {
 				invokes.Remove(due);
 				if (due.Item1) Call(due.Item1, due.Item2, null);
 			}
-			foreach (var c in coroutines.ToArray()) {
+			foreach (var c in running) {
 				if (!c.Item1 || !c.Item2.MoveNext()) coroutines.Remove(c);
 			}
 			Input.Clear();

@@ -142,6 +142,15 @@ public class LevelTests {
 		Assert.Equal(6.1f, Host.camera.transform.position.y);
 		Play("at 0 8.9");
 		Assert.Equal(8.9f, Host.camera.GetComponent<SmoothFollow>().midCollider.position.y, 3);
+		// A camera that starts at height zero eases up to the player plus 3.5, a tenth of the gap a frame.
+		Engine.UnloadScene();
+		Host.BuildLevel();
+		Host.camera.transform.position = Vector3.zero;
+		Host.player.transform.position = new Vector3(0, -2.3f, 0);
+		Play("wait 1");
+		Assert.Equal(0.12f, Host.camera.transform.position.y, 3);
+		Play("wait 200");
+		Assert.Equal(1.2f, Host.camera.transform.position.y, 3);
 	}
 
 	[Fact]
