@@ -116,8 +116,8 @@ public class GameController : MonoBehaviour {
 			// The popup is only built when none was assigned, but isTutorialOn is set either way.
 			if(instPopUp == null){
 				instPopUp = Instantiate (Resources.Load("InstructionsPopUp", typeof(GameObject))) as GameObject;
-				Instructions instSript = instPopUp.GetComponent<Instructions>();
-				instSript.setState(ESlide.SLIDE_AUTO);
+				Instructions instScript = instPopUp.GetComponent<Instructions>();
+				instScript.setState(ESlide.SLIDE_AUTO);
 			}
 		}		
 	}

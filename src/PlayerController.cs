@@ -209,15 +209,15 @@ public class PlayerController : MonoBehaviour {
 	private void calculateDistanceTravelled(){
 		// Whole units of height change from the start, e.g. posY 0 and y 12.7 give 12. Only larger
 		// values reach the score, so falling never lowers it.
-		int temp = (int)Mathf.Abs(posY - tr.position.y);
+		int distance = (int)Mathf.Abs(posY - tr.position.y);
 	
-		if(temp <= 0){
-			temp = 0;	
+		if(distance <= 0){
+			distance = 0;	
 		}
 		
-		else if(temp > prevPos) {
-			gameController.currDistanceTravelled(temp);
-			prevPos = temp;
+		else if(distance > prevPos) {
+			gameController.currDistanceTravelled(distance);
+			prevPos = distance;
 		}
 	}
 	

@@ -18,10 +18,10 @@ public class PlayerSensor : MonoBehaviour {
 	void OnTriggerEnter2D(Collider2D other) {
 	
 		string tag = other.gameObject.tag;
-		bool ischeck = tag== "Ground"  || tag == "BaseGround";
+		bool isGround = tag== "Ground"  || tag == "BaseGround";
 		// While shielded and rising, touching ground makes the legs a trigger so the player passes
 		// up through it.
-		if(ischeck && playerController.isSheildEnabled && !playerController.legCollider.isTrigger && playerController.bJumpState) {
+		if(isGround && playerController.isSheildEnabled && !playerController.legCollider.isTrigger && playerController.bJumpState) {
 			playerController.setLegTrigger(true);			
 		}
 	}

@@ -6,18 +6,18 @@ public class ShieldSensorCollider : MonoBehaviour {
 	
 	void OnTriggerEnter2D(Collider2D other) {
 		string tag = other.gameObject.tag;
-		bool ischeck = tag== "Ground"  || tag == "BaseGround";
+		bool isGround = tag== "Ground"  || tag == "BaseGround";
 		// Falling onto ground while shielded makes the legs solid again so the player lands.
-		if(ischeck && playerController.isSheildEnabled && playerController.legCollider.isTrigger  && playerController.bFallState) {
+		if(isGround && playerController.isSheildEnabled && playerController.legCollider.isTrigger  && playerController.bFallState) {
 			playerController.setLegTrigger(false);
 		}
 	}
 	
 	void OnTriggerExit2D(Collider2D other) {
 		string tag = other.gameObject.tag;
-		bool ischeck = tag== "Ground"  || tag == "BaseGround";
+		bool isGround = tag== "Ground"  || tag == "BaseGround";
 		// Leaving the ground while still rising after passing through it uses up the shield.
-		if(ischeck && playerController.isSheildEnabled  && playerController.legCollider.isTrigger && playerController.bJumpState) {
+		if(isGround && playerController.isSheildEnabled  && playerController.legCollider.isTrigger && playerController.bJumpState) {
 			playerController.setLegTrigger(false);
 			playerController.disableShield();		
 		}
