@@ -91,8 +91,7 @@ public class PlayerController : MonoBehaviour {
 	/// </summary>
 	private void isTouchOverHud(){
 		foreach (Touch touch in Input.touches) {
-			int id = touch.fingerId;
-			if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(id))
+			if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(touch.fingerId))
 			{
 				//hit hud
 				isHudTouched = true;	
@@ -262,7 +261,7 @@ public class PlayerController : MonoBehaviour {
 			doJump = false;
 		}
 		
-		grounded = (bool)Physics2D.OverlapCircle (groundCheck.position, groundCheckRadi, groundMask);
+		grounded = Physics2D.OverlapCircle (groundCheck.position, groundCheckRadi, groundMask);
 		// Runs once when a dead player lands. The result screen follows 1 s later.
 		if(dead && grounded && !bShowResultScreen) {			
 			gameController.doGameOver();

@@ -20,7 +20,7 @@ public class SmoothFollow : MonoBehaviour {
  	
 	void Start(){
 		tr = transform;
-		cam = Camera.main.camera;
+		cam = Camera.main;
 		playerControllerRef = target.GetComponent<PlayerController>();
 		
 		// Keeps midCollider at the centre of the screen in world space.
@@ -46,17 +46,13 @@ public class SmoothFollow : MonoBehaviour {
 	}
 
 	void Update () {
-		Vector3 fixedToWorldPos = Vector3.zero;
-		
 		// Following starts once the target reaches midCollider's height, the screen centre.
 		camFollow = camFollow || target.position.y >= midCollider.position.y;
 		
 		// While following, the camera snaps to the target's y with no offset, and midCollider
 		// tracks the screen centre.
 		if(camFollow){		
-			fixedToWorldPos = cam.ScreenToWorldPoint(Vector3.zero);
-			Vector3 destinationPos = new Vector3(tr.position.x, target.position.y, tr.position.z);
-			tr.position = destinationPos;			
+			tr.position = new Vector3(tr.position.x, target.position.y, tr.position.z);			
 			
 			midCollider.position = cam.ScreenToWorldPoint(screenMid);
 		}

@@ -118,7 +118,6 @@ namespace UnityEngine {
 		public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 	}
 
 	public class Transform : Component {
