@@ -100,7 +100,7 @@ namespace UnityEngine {
 		}
 
 		public static GameObject FindGameObjectWithTag(string tag) {
-			return Engine.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
+			return FindGameObjectsWithTag(tag).FirstOrDefault();
 		}
 
 		public static GameObject[] FindGameObjectsWithTag(string tag) {
